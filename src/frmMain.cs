@@ -611,6 +611,7 @@ namespace Dokobell
 			this.Name = "frmMain";
 			this.Text = "どこでも発車ベル";
 			this.Load += new System.EventHandler(this.frmMain_Load);
+			this.Activated += new System.EventHandler(this.frmMain_Activated);
 			this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.frmMain_FormClosed);
 			this.Resize += new System.EventHandler(this.frmMain_Resize);
 			this.pnlSystem.ResumeLayout(false);
@@ -1207,8 +1208,8 @@ namespace Dokobell
 		/// <param name="e"></param>
 		private void txtIntvBM_TextChanged(object sender, EventArgs e)
 		{
-			// uint.Parse throws if the text is empty, not numeric, or outside the uint range. The
-			// value is taken as milliseconds before the melody.
+			// NumericBox keeps the text a uint, and an emptied box reads 0. The value is taken as
+			// milliseconds before the melody.
 			soundPlayerMel.IntervalPreLength = uint.Parse(txtIntvBM.Text);
 		}
 
