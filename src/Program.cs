@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
@@ -29,6 +32,31 @@ namespace Dokobell
         );
 
         /// <summary>
+        /// 現在のプロセスと同じ名前のプロセスをすべて取得する.
+        /// Mono ではほかのコピーがランタイムの名前 (mono-sgen) で見えるので,
+        /// ランタイムのプロセスのうち, コマンドラインにこの実行ファイルがあるものを加える.
+        /// </summary>
+        private static Process[] GetSameProcesses()
+        {
+            Process curProcess = Process.GetCurrentProcess();
+            List<Process> ps = new List<Process>(Process.GetProcessesByName(curProcess.ProcessName));
+            string runtimeName = Path.GetFileNameWithoutExtension(curProcess.MainModule.FileName);
+            if (runtimeName != curProcess.ProcessName)
+            {
+                string exeName = Path.GetFileName(Assembly.GetEntryAssembly().Location);
+                foreach (Process p in Process.GetProcessesByName(runtimeName))
+                {
+                    string cmdline = "/proc/" + p.Id + "/cmdline";
+                    if (File.Exists(cmdline) && Array.Exists(File.ReadAllText(cmdline).Split('\0'), arg => Path.GetFileName(arg) == exeName))
+                    {
+                        ps.Add(p);
+                    }
+                }
+            }
+            return ps.ToArray();
+        }
+
+        /// <summary>
         /// 以前のプロセスを表示させる.
         /// </summary>
         /// <returns>以前のプロセスがあったかどうか</returns>
@@ -37,7 +65,7 @@ namespace Dokobell
             //現在のプロセスを取得
             Process curProcess = Process.GetCurrentProcess();
             //現在のプロセスと同じ名前のプロセスをすべて取得
-            Process[] ps = Process.GetProcessesByName(curProcess.ProcessName);
+            Process[] ps = GetSameProcesses();
 
             int currid = curProcess.Id;
 
@@ -67,7 +95,7 @@ namespace Dokobell
         static void Main()
         {
             // 多重起動のチェック
-            if (Process.GetProcessesByName(Process.GetCurrentProcess().ProcessName).Length > 1)
+            if (GetSameProcesses().Length > 1)
             {
                 ShowPrevProcess();
                 // ビープ音鳴らす
