@@ -777,8 +777,9 @@ namespace Dokobell
 		private void frmMain_Resize(object sender, EventArgs e)
 		{
 			// The form hides to the tray only while the external switch is in use. With the
-			// on-screen buttons, minimizing leaves it on the taskbar.
-			if (chkSerial.Checked && this.WindowState == FormWindowState.Minimized) {
+			// on-screen buttons, minimizing leaves it on the taskbar. Mono raises Resize, still
+			// minimized, when the form is shown again from the tray, so it is not hidden again then.
+			if (chkSerial.Checked && this.WindowState == FormWindowState.Minimized && !this.notifyIconDoko.Visible) {
 				this.notifyIconDoko.Visible = true;
 				this.Visible = false;
 			} else {

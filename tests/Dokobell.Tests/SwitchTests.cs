@@ -99,12 +99,18 @@ namespace Dokobell.Tests
             }
         }
 
-        [Fact]
-        public void FileSwitchOnTheSavedPortTurnsTheBellOnAndOffAndHidesToTheTray()
+        string FileSwitch()
         {
             string port = Path.Combine(Dir, "switch.ini");
             File.WriteAllText(port, "0");
             Bell("extswitch=True\nserialport=" + port + "\n");
+            return port;
+        }
+
+        [Fact]
+        public void FileSwitchOnTheSavedPortTurnsTheBellOnAndOffAndIsClosedWhileEditing()
+        {
+            string port = FileSwitch();
             frmMain main = StartMain();
             Assert.Equal(port + "*", Get<ComboBox>(main, "cmbSerial").Text);
             SoundPlayer mel = Get<SoundPlayer>(main, "soundPlayerMel"), dor = Get<SoundPlayer>(main, "soundPlayerDor");
@@ -118,16 +124,47 @@ namespace Dokobell.Tests
             Assert.Equal("STOPPED", Status(mel));
             Assert.True(Until(() => Status(dor) == "PLAYING"));
 
-            main.WindowState = FormWindowState.Minimized;
-            Assert.True(Until(() => !main.Visible));
-            Assert.True(Get<NotifyIcon>(main, "notifyIconDoko").Visible);
-            Call(main, "notifyIconDoko_MouseClick", null, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
-            Assert.True(main.Visible);
-            Assert.Equal(FormWindowState.Normal, main.WindowState);
-
-            Get<ToolStripMenuItem>(main, "menuItemExit").PerformClick();
-            Assert.True(main.IsDisposed);
+            string whileEditing = null;
+            Answer("frmEdit", edit => {
+                File.WriteAllText(port, "1");
+                Pump(300);
+                whileEditing = state.Text;
+                edit.Close();
+            });
+            Get<Button>(main, "btnEditDor").PerformClick();
+            Assert.Equal("OFF", whileEditing);
+            Assert.True(Until(() => state.Text == "ON"));
+            main.Close();
             Assert.Equal(port, IniFile.getIni("system", "serialport", Path.Combine(Dir, "dokobell.ini")));
+        }
+
+        [Fact]
+        public void MinimisingWithTheSwitchInUseHidesToTheTrayAndTheTrayBringsItBack()
+        {
+            FileSwitch();
+            // Minimising needs a window manager; Xvfb has none of its own.
+            using (Process wm = Process.Start(new ProcessStartInfo("openbox") { UseShellExecute = false, RedirectStandardError = true })) {
+                try {
+                    System.Threading.Thread.Sleep(1000);
+                    frmMain main = StartMain();
+                    NotifyIcon icon = Get<NotifyIcon>(main, "notifyIconDoko");
+                    main.WindowState = FormWindowState.Minimized;
+                    Assert.True(Until(() => !main.Visible));
+                    Assert.True(icon.Visible);
+                    Call(main, "notifyIconDoko_MouseClick", null, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
+                    Assert.True(Until(() => main.Visible && main.WindowState == FormWindowState.Normal));
+                    Assert.False(icon.Visible);
+
+                    main.WindowState = FormWindowState.Minimized;
+                    Assert.True(Until(() => !main.Visible));
+                    Get<ToolStripMenuItem>(main, "menuItemDispWindow").PerformClick();
+                    Assert.True(Until(() => main.Visible && main.WindowState == FormWindowState.Normal));
+                    Get<ToolStripMenuItem>(main, "menuItemExit").PerformClick();
+                    Assert.True(main.IsDisposed);
+                } finally {
+                    wm.Kill();
+                }
+            }
         }
 
         [Fact]
