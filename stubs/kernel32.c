@@ -140,12 +140,6 @@ uint32_t GetPrivateProfileString(const char *section, const char *key, const cha
 	return (uint32_t)n;
 }
 
-uint32_t GetPrivateProfileStringA(const char *section, const char *key, const char *def,
-	char *buffer, uint32_t size, const char *file)
-{
-	return GetPrivateProfileString(section, key, def, buffer, size, file);
-}
-
 uint32_t GetPrivateProfileInt(const char *section, const char *key, int def, const char *file)
 {
 	char value[65536];
