@@ -58,6 +58,27 @@ namespace Dokobell.Tests
         }
 
         [Fact]
+        public void DoorPreviewStopsByItselfAtItsStopPoint()
+        {
+            Wav("d.wav", 1000);
+            Ini("door.ini", "[D1]\ndoor_file=d.wav\ntime_play_door=100\ntime_stop_door=400\n");
+            Ini("dokobell.ini", "[system]\nselecteddor=D1\n");
+            frmMain main = StartMain();
+            bool stopped = false;
+            string position = null;
+            Answer("frmEdit", edit => {
+                Button play = Get<Button>(edit, "btnPlyStp");
+                play.PerformClick();
+                stopped = Until(() => play.Text == "再生(&P)");
+                position = Get<Label>(edit, "labelTmTime").Text;
+                edit.Close();
+            });
+            Get<Button>(main, "btnEditDor").PerformClick();
+            Assert.True(stopped);
+            Assert.Equal("400", position);
+        }
+
+        [Fact]
         public void SoundGroupIsRegisteredChosenRestoredAndDeleted()
         {
             Ini("melody.ini", "[M1]\nmelody_file=m.wav\n");

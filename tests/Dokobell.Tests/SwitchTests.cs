@@ -45,7 +45,7 @@ namespace Dokobell.Tests
             Assert.Equal("INTERVALPRE", Status(dor));
             Assert.True(Until(() => Status(dor) == "PLAYING"));
             Assert.True(Until(() => doorStops == 1));
-            Assert.InRange(dor.GetPosition(), 200u, 200u);
+            Assert.Equal(200u, dor.GetPosition());
             Assert.Equal("STOPPED", Status(dor));
             Pump(500);
             Assert.Equal(1, doorStops);
