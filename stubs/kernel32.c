@@ -16,6 +16,8 @@
 #include <time.h>
 #include <unistd.h>
 
+#define LINE_SIZE 4096
+
 typedef struct { char **line; int count; } Ini;
 
 static char *trim(char *s)
@@ -30,7 +32,7 @@ static char *trim(char *s)
 static void ini_load(Ini *ini, const char *file)
 {
 	FILE *f = fopen(file, "rb");
-	char buf[65536];
+	char buf[LINE_SIZE];
 	ini->line = NULL;
 	ini->count = 0;
 	if (!f) return;
@@ -49,10 +51,10 @@ static void ini_free(Ini *ini)
 	free(ini->line);
 }
 
-/* Copies the section name of line i into name and returns 1 when line i is a section header. */
+/* Returns 1 when the line is a section header, with its name copied into name. */
 static int is_section(const char *line, char *name, size_t size)
 {
-	char tmp[65536], *s, *e;
+	char tmp[LINE_SIZE], *s, *e;
 	snprintf(tmp, sizeof tmp, "%s", line);
 	s = trim(tmp);
 	if (*s != '[' || !(e = strchr(s, ']'))) return 0;
@@ -64,7 +66,7 @@ static int is_section(const char *line, char *name, size_t size)
 /* Returns the index of the header of section, or -1. */
 static int find_section(Ini *ini, const char *section)
 {
-	char name[65536];
+	char name[LINE_SIZE];
 	int i;
 	for (i = 0; i < ini->count; i++)
 		if (is_section(ini->line[i], name, sizeof name) && strcasecmp(name, section) == 0) return i;
@@ -74,17 +76,17 @@ static int find_section(Ini *ini, const char *section)
 /* Returns the line after the last line of the section that starts at header. */
 static int section_end(Ini *ini, int header)
 {
-	char name[65536];
+	char name[LINE_SIZE];
 	int i;
 	for (i = header + 1; i < ini->count; i++)
 		if (is_section(ini->line[i], name, sizeof name)) break;
 	return i;
 }
 
-/* Returns the index of key within the section at header, or -1; value points into the line. */
+/* Returns the index of key within the section at header, or -1; its value is copied into value. */
 static int find_key(Ini *ini, int header, const char *key, char *value, size_t size)
 {
-	char tmp[65536], *eq;
+	char tmp[LINE_SIZE], *eq;
 	int i, end = section_end(ini, header);
 	for (i = header + 1; i < end; i++) {
 		snprintf(tmp, sizeof tmp, "%s", ini->line[i]);
@@ -128,7 +130,7 @@ static void insert_line(Ini *ini, int at, const char *text)
 uint32_t GetPrivateProfileString(const char *section, const char *key, const char *def,
 	char *buffer, uint32_t size, const char *file)
 {
-	char value[65536];
+	char value[LINE_SIZE];
 	size_t n;
 	if (size == 0) return 0;
 	if (!ini_get(section, key, file, value, sizeof value))
@@ -142,14 +144,14 @@ uint32_t GetPrivateProfileString(const char *section, const char *key, const cha
 
 uint32_t GetPrivateProfileInt(const char *section, const char *key, int def, const char *file)
 {
-	char value[65536];
+	char value[LINE_SIZE];
 	if (!ini_get(section, key, file, value, sizeof value)) return (uint32_t)def;
 	return (uint32_t)strtoul(isdigit((unsigned char)value[0]) ? value : "0", NULL, 10);
 }
 
 uint32_t GetPrivateProfileSectionNames(char *buffer, uint32_t size, const char *file)
 {
-	char name[65536];
+	char name[LINE_SIZE];
 	Ini ini;
 	uint32_t used = 0;
 	int i, cut = 0;
@@ -178,7 +180,7 @@ uint32_t GetPrivateProfileSectionNames(char *buffer, uint32_t size, const char *
 
 uint32_t WritePrivateProfileString(const char *section, const char *key, const char *value, const char *file)
 {
-	char line[65536];
+	char line[LINE_SIZE];
 	Ini ini;
 	FILE *f;
 	int i, header, at;
