@@ -104,7 +104,7 @@ static int tokenize(char *s, char **word)
 static uint32_t open_device(char **word, int n)
 {
 	Device *d = NULL;
-	const char *alias = NULL;
+	const char *alias = NULL, *path;
 	int i, cd = 0;
 	int64_t len;
 	for (i = 2; i + 1 < n; i++) {
@@ -114,14 +114,15 @@ static uint32_t open_device(char **word, int n)
 	if (n < 2 || !alias) return MCIERR_UNRECOGNIZED_COMMAND;
 	if (find(alias)) return MCIERR_DUPLICATE_ALIAS;
 	cd = cd || strcasecmp(word[1], "cdaudio") == 0;
-	len = file_length(cd ? getenv("DOKOBELL_CD") : word[1]);
+	path = cd ? getenv("DOKOBELL_CD") : word[1];
+	len = file_length(path);
 	if (len < 0) return MCIERR_FILE_NOT_FOUND;
 	for (i = 0; i < MAX_DEVICES && !d; i++)
 		if (!devices[i].alias[0]) d = &devices[i];
 	if (!d) return MCIERR_INVALID_DEVICE_NAME;
 	memset(d, 0, sizeof *d);
 	snprintf(d->alias, sizeof d->alias, "%s", alias);
-	snprintf(d->path, sizeof d->path, "%s", cd ? getenv("DOKOBELL_CD") : word[1]);
+	snprintf(d->path, sizeof d->path, "%s", path);
 	d->cd = cd;
 	d->length = (uint32_t)len;
 	return 0;
@@ -150,12 +151,12 @@ uint32_t mciSendString(const char *command, char *ret, uint32_t retLength, void 
 		else if (strcasecmp(word[2], "mode") == 0) position(d), snprintf(reply, sizeof reply, "%s", d->playing ? "playing" : "stopped");
 		else result = MCIERR_UNRECOGNIZED_COMMAND;
 	} else if (strcasecmp(word[0], "play") == 0) {
-		uint32_t from = 0, end = length(d);
+		uint32_t len = length(d), from = 0, end = len;
 		for (i = 2; i + 1 < n; i++) {
 			if (strcasecmp(word[i], "from") == 0) from = (uint32_t)strtoul(word[i + 1], NULL, 10);
 			if (strcasecmp(word[i], "to") == 0) end = (uint32_t)strtoul(word[i + 1], NULL, 10);
 		}
-		if (from > length(d) || end > length(d) || end < from) {
+		if (from > len || end > len || end < from) {
 			result = MCIERR_OUTOFRANGE;
 		} else {
 			d->from = d->pos = from;
