@@ -1605,6 +1605,8 @@ namespace Dokobell
 		/// <param name="e"></param>
 		private void menuItemExit_Click(object sender, EventArgs e)
 		{
+			// Mono's NotifyIcon is not disposed with the form, so it is taken out of the tray here.
+			this.notifyIconDoko.Visible = false;
 			Close();
 		}
 

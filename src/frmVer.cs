@@ -181,13 +181,28 @@ namespace Dokobell
         private void linkWebURL_LinkClicked(object sender, System.Windows.Forms.LinkLabelLinkClickedEventArgs e)
         {
             //ウェブサイトを開く
-            System.Diagnostics.Process.Start("http://bellmaker.example/software/");
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+            {
+                // Mono on Unix does not hand the address on by itself
+                System.Diagnostics.Process.Start("xdg-open", "http://bellmaker.example/software/");
+            }
+            else
+            {
+                System.Diagnostics.Process.Start("http://bellmaker.example/software/");
+            }
         }
 
         private void linkMailAd_LinkClicked(object sender, System.Windows.Forms.LinkLabelLinkClickedEventArgs e)
         {
             //Eメールのデフォルトアプリケーションを開く
-            System.Diagnostics.Process.Start("mailto:author@bellmaker.example");
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+            {
+                System.Diagnostics.Process.Start("xdg-open", "mailto:author@bellmaker.example");
+            }
+            else
+            {
+                System.Diagnostics.Process.Start("mailto:author@bellmaker.example");
+            }
         }
 
         private void frmVer_Load(object sender, System.EventArgs e)

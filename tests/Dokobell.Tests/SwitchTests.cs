@@ -159,8 +159,13 @@ namespace Dokobell.Tests
                     Assert.True(Until(() => !main.Visible));
                     Get<ToolStripMenuItem>(main, "menuItemDispWindow").PerformClick();
                     Assert.True(Until(() => main.Visible && main.WindowState == FormWindowState.Normal));
+
+                    main.WindowState = FormWindowState.Minimized;
+                    Assert.True(Until(() => !main.Visible));
                     Get<ToolStripMenuItem>(main, "menuItemExit").PerformClick();
                     Assert.True(main.IsDisposed);
+                    Assert.False(icon.Visible);
+                    Assert.Equal("1.00", IniFile.getIni("system", "version", Path.Combine(Dir, "dokobell.ini")));
                 } finally {
                     wm.Kill();
                 }
