@@ -19,6 +19,7 @@ namespace Dokobell
         private const uint SETDTR = 5; //DTR 線をアクティブにします
         private const uint CLRDTR = 6; //DTR 線を非アクティブにします
         private const uint MS_DSR_ON = 0x20; //モデムデータセットレディの状態を表します
+        private static readonly IntPtr INVALID_HANDLE_VALUE = new IntPtr(-1); //CreateFile が失敗したときの戻り値です
 
         private System.ComponentModel.IContainer components;
         private System.Windows.Forms.Timer timer1;
@@ -43,6 +44,11 @@ namespace Dokobell
 
         protected override void Dispose(bool disposing)
         {
+            //開いている場合は閉じる
+            if (disposing)
+            {
+                Close();
+            }
             if (disposing && components != null)
             {
                 components.Dispose();
@@ -123,8 +129,8 @@ namespace Dokobell
         /// </summary>
         public void Open()
         {
-            // Share mode 0 opens the port exclusively. The returned handle is not checked, so a
-            // failed open leaves the invalid-handle value in handle, which is not zero.
+            // Share mode 0 opens the port exclusively. A failed open, such as an absent port or one
+            // in use by another program, leaves the port closed and nothing is polled.
             handle = CreateFile(
                 _portName,
                 GENERIC_READ | GENERIC_WRITE,
@@ -133,6 +139,11 @@ namespace Dokobell
                 OPEN_EXISTING,
                 0,
                 IntPtr.Zero);
+            if (handle == INVALID_HANDLE_VALUE)
+            {
+                handle = IntPtr.Zero;
+                return;
+            }
 
             // Raising DTR and dropping RTS gives the switch a supply line to loop back into DSR,
             // which is what the timer polls.

@@ -581,6 +581,11 @@ namespace Dokobell
         //ウィンドウズが破棄するのでオーバーライド
         protected override void Dispose(bool disposing)
         {
+            //mci を閉じる
+            if (disposing)
+            {
+                Close();
+            }
             if (disposing && components != null)
             {
                 components.Dispose();

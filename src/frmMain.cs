@@ -1131,10 +1131,10 @@ namespace Dokobell
         /// <param name="e"></param>
 		private void cmbSerial_SelectedIndexChanged(object sender, EventArgs e)
 		{
-			// The old port is always closed first. Choosing "(none)" at index 0 leaves no port
-			// open.
+			// The old port is always closed first. Choosing "(none)" at index 0, or filling the
+			// list while the external switch is not in use, leaves no port open.
 			dkblSerialPortDoko.Close();
-			if (cmbSerial.SelectedIndex != 0) {
+			if (chkSerial.Checked && cmbSerial.SelectedIndex != 0) {
 				dkblSerialPortDoko.PortName = getSelectedCmbSerialItem();
 				dkblSerialPortDoko.Open();
 			}

@@ -139,6 +139,20 @@ namespace Dokobell.Tests
         }
 
         [Fact]
+        public void SavedPortIsLeftClosedUntilTheExternalSwitchIsTicked()
+        {
+            string port = Path.Combine(Dir, "switch.ini");
+            File.WriteAllText(port, "1");
+            Bell("serialport=" + port + "\n");
+            frmMain main = StartMain();
+            Label state = Get<Label>(main, "labelSwchSt");
+            Pump(500);
+            Assert.Equal("OFF", state.Text);
+            Get<CheckBox>(main, "chkSerial").Checked = true;
+            Assert.True(Until(() => state.Text == "ON"));
+        }
+
+        [Fact]
         public void MinimisingWithTheSwitchInUseHidesToTheTrayAndTheTrayBringsItBack()
         {
             FileSwitch();
