@@ -569,8 +569,7 @@ namespace Dokobell
         public static string SendAnyCommand(string command)
         {
             StringBuilder returnValue = new StringBuilder(1024);
-            string mciCommand = command;
-            uint status = mciSendString(mciCommand, returnValue, (uint)returnValue.Capacity, IntPtr.Zero);
+            uint status = mciSendString(command, returnValue, (uint)returnValue.Capacity, IntPtr.Zero);
             if (0 == status)
             {
                 return returnValue.ToString();

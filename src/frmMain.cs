@@ -640,8 +640,7 @@ namespace Dokobell
 
             if (m.Msg == WM_DEVICECHANGE)
             {
-                IntPtr lWparam = m.WParam;
-                int flg = lWparam.ToInt32();
+                int flg = m.WParam.ToInt32();
 
                 // Only arrival and removal-complete events trigger a check. Other device-change
                 // notifications are ignored.
@@ -898,7 +897,7 @@ namespace Dokobell
 			prepareCmbSoundGrp();
 
             // cdドライブの指定
-			soundPlayerMel.CdDriveLetter = (IniFile.getIni("option", "cddriveltr", DokobellCommonLib.FullPathPrgIni()).ToLower() + " ")[0];
+			soundPlayerMel.CdDriveLetter = (IniFile.getIni(DokobellCommonLib.IniSecOption, DokobellCommonLib.IniKeyCdDriveLtr, DokobellCommonLib.FullPathPrgIni()).ToLower() + " ")[0];
 			// Only a single letter a to z is accepted. The appended space guarantees index 0
 			// exists even for an empty ini value, and the result is then rejected as ' '.
 			if (soundPlayerMel.CdDriveLetter < 'a' || soundPlayerMel.CdDriveLetter > 'z') {
@@ -909,13 +908,13 @@ namespace Dokobell
 			string initialMelDor;
 			// When groups are disabled, cmbSoundGrp stays at "(none)" from prepareCmbSoundGrp. The
 			// melody and door are then read from the system keys.
-			if (IniFile.getIni("option", "soundgrp", DokobellCommonLib.FullPathPrgIni()).ToLower() == "true") {
+			if (IniFile.getIni(DokobellCommonLib.IniSecOption, DokobellCommonLib.IniKeySoundGrp, DokobellCommonLib.FullPathPrgIni()).ToLower() == "true") {
 				this.labelSoundGrp.Visible = true;
 				this.cmbSoundGrp.Visible = true;
 				this.menuItemSoundGrp.Visible = true;
 				this.btnSaveGrp.Visible = true;
 				this.btnDelGrp.Visible = true;
-				initialMelDor = IniFile.getIni("system", "selectedgrp", DokobellCommonLib.FullPathPrgIni());
+				initialMelDor = IniFile.getIni(DokobellCommonLib.IniSecSystem, DokobellCommonLib.IniKeySctdGrp, DokobellCommonLib.FullPathPrgIni());
 				if (initialMelDor != string.Empty && cmbSoundGrp.Items.IndexOf(initialMelDor) != -1) {
 					cmbSoundGrp.Text = initialMelDor;
 					lastSelectedSoundGrp = cmbSoundGrp.Text;
@@ -930,9 +929,9 @@ namespace Dokobell
 
 			// メロディーの設定
 			if (cmbSoundGrp.SelectedIndex == 0) {
-				initialMelDor = IniFile.getIni("system", "selectedmel", DokobellCommonLib.FullPathPrgIni());
+				initialMelDor = IniFile.getIni(DokobellCommonLib.IniSecSystem, DokobellCommonLib.IniKeySctdMel, DokobellCommonLib.FullPathPrgIni());
 			} else {
-				initialMelDor = IniFile.getIni(cmbSoundGrp.Text, "melody", DokobellCommonLib.FullPathSoundGrpIni());
+				initialMelDor = IniFile.getIni(cmbSoundGrp.Text, DokobellCommonLib.IniKeyMel, DokobellCommonLib.FullPathSoundGrpIni());
 			}
 			// An entry name that no longer exists in the list is ignored, and the "(none)"
 			// selection is kept.
@@ -943,9 +942,9 @@ namespace Dokobell
 
 			// ドア閉め放送の設定
 			if (cmbSoundGrp.SelectedIndex == 0) {
-				initialMelDor = IniFile.getIni("system", "selecteddor", DokobellCommonLib.FullPathPrgIni());
+				initialMelDor = IniFile.getIni(DokobellCommonLib.IniSecSystem, DokobellCommonLib.IniKeySctdDor, DokobellCommonLib.FullPathPrgIni());
 			} else {
-				initialMelDor = IniFile.getIni(cmbSoundGrp.Text, "door", DokobellCommonLib.FullPathSoundGrpIni());
+				initialMelDor = IniFile.getIni(cmbSoundGrp.Text, DokobellCommonLib.IniKeyDor, DokobellCommonLib.FullPathSoundGrpIni());
 			}
 			if (initialMelDor != string.Empty && cmbDoor.Items.IndexOf(initialMelDor) != -1) {
 				cmbDoor.Text = initialMelDor;
@@ -953,7 +952,7 @@ namespace Dokobell
 			}
 
 			// 設定メニューを表示しない
-			if (IniFile.getIni("option", "edtlock", DokobellCommonLib.FullPathPrgIni()).ToLower() == "true") {
+			if (IniFile.getIni(DokobellCommonLib.IniSecOption, DokobellCommonLib.IniKeyEdtLock, DokobellCommonLib.FullPathPrgIni()).ToLower() == "true") {
 				this.btnEditMel.Visible = false;
 				this.btnEditDor.Visible = false;
 				this.btnSaveGrp.Visible = false;
@@ -961,8 +960,8 @@ namespace Dokobell
 			}
 
 			// 外部スイッチの使用状態
-			setupCmbSerial(IniFile.getIni("system", "serialport", DokobellCommonLib.FullPathPrgIni()));
-			if ((IniFile.getIni("system", "extswitch", DokobellCommonLib.FullPathPrgIni()).ToLower() == "true")) {
+			setupCmbSerial(IniFile.getIni(DokobellCommonLib.IniSecSystem, DokobellCommonLib.IniKeySerPort, DokobellCommonLib.FullPathPrgIni()));
+			if ((IniFile.getIni(DokobellCommonLib.IniSecSystem, DokobellCommonLib.IniKeyExtSwch, DokobellCommonLib.FullPathPrgIni()).ToLower() == "true")) {
 				this.chkSerial.Checked = true;
 			} else {
 				this.chkSerial.Checked = false;
@@ -970,9 +969,9 @@ namespace Dokobell
 			
 			// Setting Text fires the TextChanged handlers, which push these delays into the
 			// players.
-			this.txtIntvBM.Text = IniFile.getIniInt("system", "intervalmel", DokobellCommonLib.FullPathPrgIni()).ToString();
+			this.txtIntvBM.Text = IniFile.getIniInt(DokobellCommonLib.IniSecSystem, DokobellCommonLib.IniKeyIntvMel, DokobellCommonLib.FullPathPrgIni()).ToString();
 			this.txtIntvBM.SelectAll();
-			this.txtIntvBD.Text = IniFile.getIniInt("system", "intervaldor", DokobellCommonLib.FullPathPrgIni()).ToString();
+			this.txtIntvBD.Text = IniFile.getIniInt(DokobellCommonLib.IniSecSystem, DokobellCommonLib.IniKeyIntvDor, DokobellCommonLib.FullPathPrgIni()).ToString();
 			this.txtIntvBD.SelectAll();
 		}
 
@@ -1158,45 +1157,45 @@ namespace Dokobell
 			}
 
 			// 各設定保存
-			if (IniFile.getIni("option", "memlock", DokobellCommonLib.FullPathPrgIni()).ToLower() != "true") {
+			if (IniFile.getIni(DokobellCommonLib.IniSecOption, DokobellCommonLib.IniKeyMemLock, DokobellCommonLib.FullPathPrgIni()).ToLower() != "true") {
 				if (chkSerial.Checked) {
-					IniFile.writeIni("system", "extswitch", "True", DokobellCommonLib.FullPathPrgIni());
+					IniFile.writeIni(DokobellCommonLib.IniSecSystem, DokobellCommonLib.IniKeyExtSwch, "True", DokobellCommonLib.FullPathPrgIni());
 				} else {
-					IniFile.writeIni("system", "extswitch", "False", DokobellCommonLib.FullPathPrgIni());
+					IniFile.writeIni(DokobellCommonLib.IniSecSystem, DokobellCommonLib.IniKeyExtSwch, "False", DokobellCommonLib.FullPathPrgIni());
 				}
 				if (cmbSerial.SelectedIndex == 0) {
-					IniFile.writeIni("system", "serialport", string.Empty, DokobellCommonLib.FullPathPrgIni());
+					IniFile.writeIni(DokobellCommonLib.IniSecSystem, DokobellCommonLib.IniKeySerPort, string.Empty, DokobellCommonLib.FullPathPrgIni());
 				} else {
-					IniFile.writeIni("system", "serialport", getSelectedCmbSerialItem(), DokobellCommonLib.FullPathPrgIni());
+					IniFile.writeIni(DokobellCommonLib.IniSecSystem, DokobellCommonLib.IniKeySerPort, getSelectedCmbSerialItem(), DokobellCommonLib.FullPathPrgIni());
 				}
 				FileVersionInfo fileVersionInfo = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location);
 				// For example, file version 2.5 is written as "2.05", because the minor part is
 				// divided by 100.
-				IniFile.writeIni("system", "version", ((float)fileVersionInfo.FileMajorPart + (float)fileVersionInfo.FileMinorPart / 100d).ToString("0.00"), DokobellCommonLib.FullPathPrgIni());
+				IniFile.writeIni(DokobellCommonLib.IniSecSystem, DokobellCommonLib.IniKeyVer, ((float)fileVersionInfo.FileMajorPart + (float)fileVersionInfo.FileMinorPart / 100d).ToString("0.00"), DokobellCommonLib.FullPathPrgIni());
 				// When a group is selected, only the group is saved. The melody and door are
 				// cleared, because on load they come from the group.
 				if (this.cmbSoundGrp.SelectedIndex == 0) {
-					IniFile.writeIni("system", "selectedgrp", string.Empty, DokobellCommonLib.FullPathPrgIni());
+					IniFile.writeIni(DokobellCommonLib.IniSecSystem, DokobellCommonLib.IniKeySctdGrp, string.Empty, DokobellCommonLib.FullPathPrgIni());
 					if (cmbMelody.SelectedIndex == 0) {
-						IniFile.writeIni("system", "selectedmel", string.Empty, DokobellCommonLib.FullPathPrgIni());
+						IniFile.writeIni(DokobellCommonLib.IniSecSystem, DokobellCommonLib.IniKeySctdMel, string.Empty, DokobellCommonLib.FullPathPrgIni());
 					} else {
-						IniFile.writeIni("system", "selectedmel", cmbMelody.Text, DokobellCommonLib.FullPathPrgIni());
+						IniFile.writeIni(DokobellCommonLib.IniSecSystem, DokobellCommonLib.IniKeySctdMel, cmbMelody.Text, DokobellCommonLib.FullPathPrgIni());
 					}
 					if (cmbDoor.SelectedIndex == 0) {
-						IniFile.writeIni("system", "selecteddor", string.Empty, DokobellCommonLib.FullPathPrgIni());
+						IniFile.writeIni(DokobellCommonLib.IniSecSystem, DokobellCommonLib.IniKeySctdDor, string.Empty, DokobellCommonLib.FullPathPrgIni());
 					} else {
-						IniFile.writeIni("system", "selecteddor", cmbDoor.Text, DokobellCommonLib.FullPathPrgIni());
+						IniFile.writeIni(DokobellCommonLib.IniSecSystem, DokobellCommonLib.IniKeySctdDor, cmbDoor.Text, DokobellCommonLib.FullPathPrgIni());
 					}
 				} else {
-					IniFile.writeIni("system", "selectedgrp", this.cmbSoundGrp.Text, DokobellCommonLib.FullPathPrgIni());
-					IniFile.writeIni("system", "selectedmel", string.Empty, DokobellCommonLib.FullPathPrgIni());
-					IniFile.writeIni("system", "selecteddor", string.Empty, DokobellCommonLib.FullPathPrgIni());
+					IniFile.writeIni(DokobellCommonLib.IniSecSystem, DokobellCommonLib.IniKeySctdGrp, this.cmbSoundGrp.Text, DokobellCommonLib.FullPathPrgIni());
+					IniFile.writeIni(DokobellCommonLib.IniSecSystem, DokobellCommonLib.IniKeySctdMel, string.Empty, DokobellCommonLib.FullPathPrgIni());
+					IniFile.writeIni(DokobellCommonLib.IniSecSystem, DokobellCommonLib.IniKeySctdDor, string.Empty, DokobellCommonLib.FullPathPrgIni());
 				}
-				IniFile.writeIni("system", "intervalmel", txtIntvBM.Text, DokobellCommonLib.FullPathPrgIni());
-				IniFile.writeIni("system", "intervaldor", txtIntvBD.Text, DokobellCommonLib.FullPathPrgIni());
+				IniFile.writeIni(DokobellCommonLib.IniSecSystem, DokobellCommonLib.IniKeyIntvMel, txtIntvBM.Text, DokobellCommonLib.FullPathPrgIni());
+				IniFile.writeIni(DokobellCommonLib.IniSecSystem, DokobellCommonLib.IniKeyIntvDor, txtIntvBD.Text, DokobellCommonLib.FullPathPrgIni());
 				//各設定保存したことを伝えてから設定保存したダミーキーを削除する
-				IniFile.writeIni("option", "temp", "temp", DokobellCommonLib.FullPathPrgIni());
-				IniFile.delIniKey("option", "temp", DokobellCommonLib.FullPathPrgIni());
+				IniFile.writeIni(DokobellCommonLib.IniSecOption, DokobellCommonLib.IniKeyTemp, "temp", DokobellCommonLib.FullPathPrgIni());
+				IniFile.delIniKey(DokobellCommonLib.IniSecOption, DokobellCommonLib.IniKeyTemp, DokobellCommonLib.FullPathPrgIni());
 			}
 		}
 		#endregion
@@ -1499,13 +1498,13 @@ namespace Dokobell
 			} else {
 				lastSelectedSoundGrp = cmbSoundGrp.Text;
 				// 指定したサウンドグループがあった場合
-				string prepareMelDor = IniFile.getIni(cmbSoundGrp.Text, "melody", DokobellCommonLib.FullPathSoundGrpIni());
+				string prepareMelDor = IniFile.getIni(cmbSoundGrp.Text, DokobellCommonLib.IniKeyMel, DokobellCommonLib.FullPathSoundGrpIni());
 				if (prepareMelDor != string.Empty && cmbMelody.Items.IndexOf(prepareMelDor) != -1) {
 					cmbMelody.Text = prepareMelDor;
 				} else {
 					cmbMelody.SelectedIndex = 0;
 				}
-				prepareMelDor = IniFile.getIni(cmbSoundGrp.Text, "door", DokobellCommonLib.FullPathSoundGrpIni());
+				prepareMelDor = IniFile.getIni(cmbSoundGrp.Text, DokobellCommonLib.IniKeyDor, DokobellCommonLib.FullPathSoundGrpIni());
 				if (prepareMelDor != string.Empty && cmbDoor.Items.IndexOf(prepareMelDor) != -1) {
 					cmbDoor.Text = prepareMelDor;
 				} else {
@@ -1554,19 +1553,19 @@ namespace Dokobell
 			DialogResult result;
 			string prepareToRegister;
 
-			FormMyInputBox frmInput = new FormMyInputBox("サウンドグループ名を入力してください。", "どこでも発車ベル", lastSelectedSoundGrp);
+			FormMyInputBox frmInput = new FormMyInputBox("サウンドグループ名を入力してください。", DokobellCommonLib.AppName, lastSelectedSoundGrp);
 			result = frmInput.ShowDialog();
 			if (result == DialogResult.OK) {
 				prepareToRegister = frmInput.getInputedText();
 				if (cmbMelody.SelectedIndex == 0) {
-					IniFile.writeIni(prepareToRegister, "melody", string.Empty, DokobellCommonLib.FullPathSoundGrpIni());
+					IniFile.writeIni(prepareToRegister, DokobellCommonLib.IniKeyMel, string.Empty, DokobellCommonLib.FullPathSoundGrpIni());
 				} else {
-					IniFile.writeIni(prepareToRegister, "melody", cmbMelody.Text, DokobellCommonLib.FullPathSoundGrpIni());
+					IniFile.writeIni(prepareToRegister, DokobellCommonLib.IniKeyMel, cmbMelody.Text, DokobellCommonLib.FullPathSoundGrpIni());
 				}
 				if (cmbDoor.SelectedIndex == 0) {
-					IniFile.writeIni(prepareToRegister, "door", string.Empty, DokobellCommonLib.FullPathSoundGrpIni());
+					IniFile.writeIni(prepareToRegister, DokobellCommonLib.IniKeyDor, string.Empty, DokobellCommonLib.FullPathSoundGrpIni());
 				} else {
-					IniFile.writeIni(prepareToRegister, "door", cmbDoor.Text, DokobellCommonLib.FullPathSoundGrpIni());
+					IniFile.writeIni(prepareToRegister, DokobellCommonLib.IniKeyDor, cmbDoor.Text, DokobellCommonLib.FullPathSoundGrpIni());
 				}
 				// cmbSoundGrpの再設定
 				prepareCmbSoundGrp();
@@ -1587,7 +1586,7 @@ namespace Dokobell
 		{
 			DialogResult result;
 
-			result = MessageBox.Show(cmbSoundGrp.Text + " を削除してよろしいですか？", "どこでも発車ベル", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
+			result = MessageBox.Show(cmbSoundGrp.Text + " を削除してよろしいですか？", DokobellCommonLib.AppName, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
 			if (result == DialogResult.Yes) {
 				IniFile.delIniSection(cmbSoundGrp.Text, DokobellCommonLib.FullPathSoundGrpIni());
 				prepareCmbSoundGrp();
