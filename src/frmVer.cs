@@ -181,27 +181,25 @@ namespace Dokobell
         private void linkWebURL_LinkClicked(object sender, System.Windows.Forms.LinkLabelLinkClickedEventArgs e)
         {
             //ウェブサイトを開く
-            if (Environment.OSVersion.Platform == PlatformID.Unix)
-            {
-                // Mono on Unix does not hand the address on by itself
-                System.Diagnostics.Process.Start("xdg-open", "http://bellmaker.example/software/");
-            }
-            else
-            {
-                System.Diagnostics.Process.Start("http://bellmaker.example/software/");
-            }
+            OpenLink("http://bellmaker.example/software/");
         }
 
         private void linkMailAd_LinkClicked(object sender, System.Windows.Forms.LinkLabelLinkClickedEventArgs e)
         {
             //Eメールのデフォルトアプリケーションを開く
+            OpenLink("mailto:author@bellmaker.example");
+        }
+
+        private static void OpenLink(string target)
+        {
             if (Environment.OSVersion.Platform == PlatformID.Unix)
             {
-                System.Diagnostics.Process.Start("xdg-open", "mailto:author@bellmaker.example");
+                // Mono on Unix does not hand the address on by itself
+                System.Diagnostics.Process.Start("xdg-open", target);
             }
             else
             {
-                System.Diagnostics.Process.Start("mailto:author@bellmaker.example");
+                System.Diagnostics.Process.Start(target);
             }
         }
 
